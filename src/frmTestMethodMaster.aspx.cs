@@ -132,9 +132,8 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
             
             clsFunction obj = new clsFunction();
             DateTime dt = DateTime.Now;
-            // With the "hh" pattern, 2:05 PM is written as "03/07/25 02:05" without an AM/PM
-            // marker, so morning and afternoon times look the same in the audit date.
-            string strInsertiondate = dt.ToString("MM/dd/yy hh:mm");
+            // The audit date takes the 24-hour "HH", so 2:05 PM is written as "03/07/25 14:05".
+            string strInsertiondate = dt.ToString("MM/dd/yy HH:mm");
             obj.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strInsertiondate, Convert.ToInt32(clsFunction.eActionCategory.Test_Method_Master), newTestMethodId, stroperation, Convert.ToInt32(clsFunction.eActionComment.User_Add), "Received");
 
 
@@ -203,7 +202,7 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
 
             clsFunction obj = new clsFunction();
             DateTime dt = DateTime.Now;
-            string strInsertiondate = dt.ToString("MM/dd/yy hh:mm");
+            string strInsertiondate = dt.ToString("MM/dd/yy HH:mm");
             obj.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strInsertiondate, Convert.ToInt32(clsFunction.eActionCategory.Test_Method_Master_Edit), newTestMethodId, stroperation, Convert.ToInt32(clsFunction.eActionComment.User_Edit), "Received");
         
             BindTestMethodList("", sortOrder);
@@ -313,7 +312,7 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
        
                           clsFunction obj = new clsFunction();
                           DateTime dt = DateTime.Now;
-                          string strInsertiondate = dt.ToString("MM/dd/yy hh:mm");
+                          string strInsertiondate = dt.ToString("MM/dd/yy HH:mm");
                           obj.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strInsertiondate, Convert.ToInt32(clsFunction.eActionCategory.Test_Method_Master_Delete), newTestMethodId, stroperation, Convert.ToInt32(clsFunction.eActionComment.User_Delete), "Received");
         
                       }
