@@ -39,6 +39,6 @@ http {
 CONF
 nginx -c "$run/nginx.conf" &
 stop="kill $!; $stop"
-until curl -sf -o /dev/null "$url/frmLogin.aspx"; do sleep 1; done
+timeout 120 bash -c "until curl -sf -o /dev/null $url/frmLogin.aspx; do sleep 1; done"
 echo "Sign in at $url/frmLogin.aspx"
 if [ "${1:-}" = test ]; then SITE_URL=$url dotnet test tests; else wait; fi
