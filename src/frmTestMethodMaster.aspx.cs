@@ -60,6 +60,8 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
         // lblMsg is shown in that case.
         gdvTestMethodList.DataSource = null;
         gdvTestMethodList.DataBind();
+        // Paging rebinds with the sort expression the grid was last bound with.
+        this.ViewState["sortExp"] = sortExp;
         DataSet ds = new DataSet();       
         dbobj.dbManager.Open();
         dbobj.dbManager.CreateParameters(6);
@@ -225,7 +227,8 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
     protected void gdvTestMethodList_PageIndexChanging(object sender, GridViewPageEventArgs e)
     {
         gdvTestMethodList.PageIndex = e.NewPageIndex;
-        BindTestMethodList("", sortOrder);
+        // The stored direction is read as it is, since the sortOrder getter would flip it.
+        BindTestMethodList(Convert.ToString(this.ViewState["sortExp"]), this.ViewState["sortOrder"].ToString());
     }
     protected void gdvTestMethodList_RowCommand(object sender, GridViewCommandEventArgs e)
     {
@@ -326,6 +329,7 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
                   }
                   catch (Exception)
                   {
+                      throw;
                   }
         }
         }

@@ -138,6 +138,12 @@ public class TestMethodPageTests
         await Post("btnDeleteSpec", "Delete");
         Assert.Contains("Record Deleted Successfully.", page);
         Assert.Equal(1, Count(kept));
+
+        // a failed audit insert is not reported as a success
+        Sql("RENAME TABLE tbAuditData TO tbAuditDataAway");
+        try { await Post(Row(kept, "Chk"), "on", "btnDeleteSpec", "Delete"); }
+        finally { Sql("RENAME TABLE tbAuditDataAway TO tbAuditData"); }
+        Assert.DoesNotContain("Record Deleted Successfully.", page);
     }
 
     [Fact]
@@ -162,6 +168,12 @@ public class TestMethodPageTests
         Assert.DoesNotContain(oldest, Names());
         await Post("__EVENTTARGET", "gdvTestMethodList", "__EVENTARGUMENT", "Page$2");
         Assert.Contains(oldest, Names());
+
+        // a sorted list pages on in its sort order
+        await Post("__EVENTTARGET", "gdvTestMethodList", "__EVENTARGUMENT", "Sort$TestMethodNm");
+        List<string> first = Names();
+        await Post("__EVENTTARGET", "gdvTestMethodList", "__EVENTARGUMENT", "Page$3");
+        Assert.Equal(first.Concat(Names()).OrderByDescending(n => n, StringComparer.OrdinalIgnoreCase), first.Concat(Names()));
     }
 
     [Fact]
