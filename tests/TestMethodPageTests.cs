@@ -171,9 +171,10 @@ public class TestMethodPageTests
 
         // a sorted list pages on in its sort order
         await Post("__EVENTTARGET", "gdvTestMethodList", "__EVENTARGUMENT", "Sort$TestMethodNm");
-        List<string> first = Names();
-        await Post("__EVENTTARGET", "gdvTestMethodList", "__EVENTARGUMENT", "Page$3");
-        Assert.Equal(first.Concat(Names()).OrderByDescending(n => n, StringComparer.OrdinalIgnoreCase), first.Concat(Names()));
+        List<string> second = Names();
+        await Post("__EVENTTARGET", "gdvTestMethodList", "__EVENTARGUMENT", "Page$1");
+        List<string> both = Names().Concat(second).ToList();
+        Assert.Equal(both.OrderByDescending(n => n, StringComparer.OrdinalIgnoreCase), both);
     }
 
     [Fact]
