@@ -62,7 +62,6 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
         gdvTestMethodList.DataBind();
         // Paging rebinds with the sort expression the grid was last bound with.
         this.ViewState["sortExp"] = sortExp;
-        DataSet ds = new DataSet();       
         dbobj.dbManager.Open();
         dbobj.dbManager.CreateParameters(6);
         // The stored procedure chooses its action from @flag. Flag 1 saves, 2 lists, 3 reads one
@@ -74,13 +73,12 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
         dbobj.dbManager.AddParameters(3, "@ResultId", 0, "Output", 0);
         dbobj.dbManager.AddParameters(4, "@OutParaID", "inoutparam", "Output", 150);
         dbobj.dbManager.AddParameters(5, "@OutParaTable", "inoutparam", "Output", 150);
-        ds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbTestMethodMasterMaster");
+        DataSet ds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbTestMethodMasterMaster");
         if (ds.Tables.Count != 0)
         {
             if (ds.Tables[0].Rows.Count != 0)
             {
-                DataView view = new DataView();
-                view = ds.Tables[0].DefaultView;
+                DataView view = ds.Tables[0].DefaultView;
                 if (sortExp != string.Empty)
                 {
                     // sortExp comes from the grid's SortExpression and must name a column in the
@@ -121,12 +119,12 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
         {
             // @OutParaID and @OutParaTable feed the audit row. They are kept only when non-blank,
             // so otherwise the fields keep their values from earlier in the same request.
-            if (Convert.ToString(dbobj.dbManager.Parameters[4].Value.ToString().Trim()) != "")
+            if (dbobj.dbManager.Parameters[4].Value.ToString().Trim() != "")
             {
-                newTestMethodId = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[4].Value.ToString().Trim()));
+                newTestMethodId = Convert.ToInt32(dbobj.dbManager.Parameters[4].Value.ToString().Trim());
             }
 
-            if ( Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()) != "")
+            if (dbobj.dbManager.Parameters[5].Value.ToString().Trim() != "")
             {
                 stroperation = dbobj.dbManager.Parameters[5].Value.ToString().Trim();
             }
@@ -157,7 +155,6 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
     }
     private void GetTestMethodDetails(int TestMethodID)
     {
-        DataSet ds = new DataSet();
         dbobj.dbManager.Open();
         dbobj.dbManager.CreateParameters(6);
         dbobj.dbManager.AddParameters(0, "@flag", 3, "Input", 0);
@@ -166,7 +163,7 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
         dbobj.dbManager.AddParameters(3, "@ResultId", 0, "Output", 0);
         dbobj.dbManager.AddParameters(4, "@OutParaID", "inoutparam", "Output", 150);
         dbobj.dbManager.AddParameters(5, "@OutParaTable", "inoutparam", "Output", 150);
-        ds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbTestMethodMasterMaster");
+        DataSet ds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbTestMethodMasterMaster");
         if (ds.Tables.Count != 0)
         {
             if (ds.Tables[0].Rows.Count != 0)
@@ -192,12 +189,12 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
         string strAlertMsg = string.Empty;
         if (Convert.ToUInt32(dbobj.dbManager.Parameters[3].Value) == 1)
         {
-            if (Convert.ToString(dbobj.dbManager.Parameters[4].Value.ToString().Trim()) != "")
+            if (dbobj.dbManager.Parameters[4].Value.ToString().Trim() != "")
             {
-                newTestMethodId = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[4].Value.ToString().Trim()));
+                newTestMethodId = Convert.ToInt32(dbobj.dbManager.Parameters[4].Value.ToString().Trim());
             }
 
-            if (Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()) != "")
+            if (dbobj.dbManager.Parameters[5].Value.ToString().Trim() != "")
             {
                 stroperation = dbobj.dbManager.Parameters[5].Value.ToString().Trim();
             }
@@ -232,7 +229,7 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
     }
     protected void gdvTestMethodList_RowCommand(object sender, GridViewCommandEventArgs e)
     {
-        if (e.CommandName.ToString().Trim() == "View")
+        if (e.CommandName.Trim() == "View")
         {
             // CommandArgument carries the entry's ID as set in the markup. It is stored as a
             // string so that Update can read it back after the postback.
@@ -302,12 +299,12 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
                       // the user.
                       if (dbobj.dbManager.Parameters[3].Value.ToString().Trim() == "0")
                       {
-                          if (Convert.ToString(dbobj.dbManager.Parameters[4].Value.ToString().Trim()) != "")
+                          if (dbobj.dbManager.Parameters[4].Value.ToString().Trim() != "")
                           {
-                              newTestMethodId = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[4].Value.ToString().Trim()));
+                              newTestMethodId = Convert.ToInt32(dbobj.dbManager.Parameters[4].Value.ToString().Trim());
                           }
 
-                          if (Convert.ToString(dbobj.dbManager.Parameters[5].Value.ToString().Trim()) != "")
+                          if (dbobj.dbManager.Parameters[5].Value.ToString().Trim() != "")
                           {
                               stroperation = dbobj.dbManager.Parameters[5].Value.ToString().Trim();
                           }
