@@ -273,7 +273,7 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
     {
         CheckBox chk;
         int TestMethodId = 0;
-        string str = "";
+        string strInUseNames = "";
         string StrMsg = string.Empty; string StrConfMsg = string.Empty;
         foreach (GridViewRow r  in gdvTestMethodList.Rows)
         {
@@ -318,10 +318,10 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
                       }
                       else
                       {
-                                if (str == "")
-                                    str = ((LinkButton)r.FindControl("lnkName")).Text;
+                                if (strInUseNames == "")
+                                    strInUseNames = ((LinkButton)r.FindControl("lnkName")).Text;
                                 else
-                                    str = str + "," + ((LinkButton)r.FindControl("lnkName")).Text;
+                                    strInUseNames = strInUseNames + "," + ((LinkButton)r.FindControl("lnkName")).Text;
                       }
                   }
                   catch (Exception)
@@ -332,10 +332,10 @@ public partial class MasterForms_frmTestMethodMaster : System.Web.UI.Page
         }
         // The success message is shown whenever no row was in use, including when no row was
         // checked at all.
-        if (str == "")
+        if (strInUseNames == "")
             StrMsg = "Record Deleted Successfully. ";
         else
-            StrMsg = "Cannot Delete " + str + " Because It is in used";
+            StrMsg = "Cannot Delete " + strInUseNames + " Because It is in used";
             
         // The message holds entry names, so it is escaped for a JavaScript string before being put
         // into the alert.
